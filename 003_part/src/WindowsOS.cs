@@ -1,0 +1,12 @@
+namespace NAVApplication
+{
+    public class WindowsOS
+    {
+        public enum WindowsVersion
+        {
+            WindowsXP,
+            WindowsVista,
+            Windows7
+        }
+    }
+}
