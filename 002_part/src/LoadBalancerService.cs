@@ -67,7 +67,6 @@ namespace NAVRTCLoadBalancer
             string webService = _configFile.GetValue("WebService");
             Uri webServiceURI = new Uri(webService);
             DynamicWebService.DynamicWebService dynWebService = new DynamicWebService.DynamicWebService(webServiceURI);
-            NAVServerList = null;
             NAVServerList = new List<NAVServer>();
             NAVService svc;
             string serverList = _configFile.GetValue("ServerList");

@@ -118,15 +118,14 @@ namespace NAVApplication
         {
             try
             {
-                XmlDocument copyOfOriginal = this.originalFileContents;
-                XmlElement root = copyOfOriginal.DocumentElement;
+                XmlElement root = this.originalFileContents.DocumentElement;
                 XmlNode node = root.SelectSingleNode("/configuration/appSettings/add[@key='Server']");
-                node.Attributes["value"].Value = @server;
+                node.Attributes["value"].Value = server;
                 node = root.SelectSingleNode("/configuration/appSettings/add[@key='ServerInstance']");
-                node.Attributes["value"].Value = @serverInstance;
+                node.Attributes["value"].Value = serverInstance;
                 node = root.SelectSingleNode("/configuration/appSettings/add[@key='ServerPort']");
-                node.Attributes["value"].Value = @serverPort;
-                copyOfOriginal.Save(filename);
+                node.Attributes["value"].Value = serverPort;
+                this.originalFileContents.Save(filename);
             }
             catch (Exception ex)
             {

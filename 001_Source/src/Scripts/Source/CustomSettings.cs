@@ -59,8 +59,7 @@ namespace NAVServiceTier
         private void ReadFile()
         {
             // reads the keyValuePairs from a file
-            bool checkFile = File.Exists(filename);
-            if (!checkFile)
+            if (!File.Exists(filename))
             {
                 throw new FileNotFoundException(filename + " could not be found!");
             }
@@ -80,8 +79,7 @@ namespace NAVServiceTier
                 key = iterator.Current.Clone().GetAttribute("key", "");
                 value = iterator.Current.Clone().GetAttribute("value", "");
 
-                checkFile = _keyValuePairs.ContainsKey(key);
-                if (!checkFile)
+                if (!_keyValuePairs.ContainsKey(key))
                 {
                     _keyValuePairs.Add(key, value);
                 }
